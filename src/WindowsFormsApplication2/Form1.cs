@@ -207,7 +207,7 @@ namespace WindowsFormsApplication2
             try
             {
                 byte[] file = File.ReadAllBytes(serverXML);
-                for (int i = 1; i < 20; i++)
+                for (int i = 1; i < 2; i++)
                 {
                     file = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, file);
                 }
