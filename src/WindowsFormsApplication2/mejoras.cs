@@ -154,7 +154,7 @@ namespace WindowsFormsApplication2
                 archivoMain = ejec;
                 // This local shadows the field mu, so the Exited handler and the hotkey never see
                 // this process.
-                Process mu = Process.Start(archivoMain);
+                Process mu = Process.Start(archivoMain, args);
                 mu.WaitForExit();
                 fix_closeCrash(false);
                 this.Close();
