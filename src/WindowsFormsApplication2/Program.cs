@@ -15,7 +15,12 @@ namespace WindowsFormsApplication2
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new Form1());
+            Form1 principal = new Form1();
+            // Form1 closes itself in its constructor when there is no internet or no licence file.
+            if (!principal.IsDisposed)
+            {
+                Application.Run(principal);
+            }
 
             // Application.Run blocks until the main form closes, so this handler is attached only
             // after that point.
