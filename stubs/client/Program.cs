@@ -13,6 +13,6 @@ static class Program
         string programa = Assembly.GetEntryAssembly().Location;
         File.AppendAllText(Path.Combine(Path.GetDirectoryName(programa), "started.txt"),
             Path.GetFileName(programa) + " " + string.Join(" ", args) + Environment.NewLine);
-        Thread.Sleep(7000);
+        Thread.Sleep(8000);
     }
 }

@@ -13,6 +13,7 @@ using static Lanzador;
 
 public class LanzadorTests
 {
+    // The display mode as user32 keeps it, the same library CResolution changes it through.
     [DllImport("user32")]
     private static extern int EnumDisplaySettings(string deviceName, int modeNum, ref DEVMODE1 devMode);
 
