@@ -117,14 +117,27 @@ public class LanzadorTests
         }
     }
 
-    private static string IniciarJuego(string minimizer, Action mientrasJuega)
+    /// <summary>
+    /// Starts the game from the frontend; while it plays, mientrasJuega is called every 200 ms
+    /// until it returns true.
+    /// </summary>
+    private static string IniciarJuego(string minimizer, Func<bool> mientrasJuega)
     {
-        Registry.CurrentUser.CreateSubKey("Software\\Webzen\\Mu\\Config").SetValue("Minimizer", minimizer);
-        Registry.CurrentUser.CreateSubKey("Software\\Webzen\\Mu\\Config").SetValue("Resolution", "1");
+        using (RegistryKey config = Registry.CurrentUser.CreateSubKey("Software\\Webzen\\Mu\\Config"))
+        {
+            config.SetValue("Minimizer", minimizer);
+            config.SetValue("Resolution", "1");
+        }
         File.Delete("started.txt");
         Form1 form = AbrirHastaJugar();
         Timer reloj = new Timer { Interval = 200 };
-        reloj.Tick += delegate { reloj.Stop(); mientrasJuega(); };
+        reloj.Tick += delegate
+        {
+            if (mientrasJuega())
+            {
+                reloj.Stop();
+            }
+        };
         reloj.Start();
         try
         {
@@ -143,7 +156,7 @@ public class LanzadorTests
     [Fact]
     public void Iniciar_sin_minimizador_espera_al_cliente()
     {
-        Assert.Equal("main.exe connect /u127.0.0.1 /p44405", IniciarJuego("0", () => { }));
+        Assert.Equal("main.exe connect /u127.0.0.1 /p44405", IniciarJuego("0", () => true));
     }
 
     [Fact]
@@ -151,16 +164,12 @@ public class LanzadorTests
     {
         Size original = Screen.PrimaryScreen.Bounds.Size;
         Size[] modos = new Size[3];
-        Action teclas = null;
-        teclas = delegate
+        Func<bool> teclas = delegate
         {
             Form mejoras = Application.OpenForms["mejoras"];
             if (mejoras == null || !mejoras.Visible)
             {
-                Timer otra = new Timer { Interval = 200 };
-                otra.Tick += delegate { otra.Dispose(); teclas(); };
-                otra.Start();
-                return;
+                return false;
             }
             MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
             modos[0] = ModoPantalla();
@@ -170,6 +179,7 @@ public class LanzadorTests
                 wndProc.Invoke(mejoras, mensaje);
                 modos[i] = ModoPantalla();
             }
+            return true;
         };
         Assert.Equal("main.exe connect /u127.0.0.1 /p44405", IniciarJuego("1", teclas));
         Assert.Equal(new[] { new Size(800, 600), original, new Size(800, 600) }, modos);
