@@ -276,7 +276,9 @@ namespace WindowsFormsApplication2
                     return version;
                 }
                 StreamReader modulo = new StreamReader(@".\cover.dll");
-                return modulo.ReadLine();
+                string versionLocal = modulo.ReadLine();
+                modulo.Close();
+                return versionLocal;
             }
             catch
             {
@@ -352,10 +354,12 @@ namespace WindowsFormsApplication2
         {
             WebClient client = new WebClient();
             string patern = @"#webkitusuario {ancho:[0-9]*px;alto:[0-9]*px;}";
-            string paternPx = @"[0-9][0-9][0-9][0-9]";
+            string paternPx = @"[0-9]+";
             Stream stream = client.OpenRead(hojaEstilos);
             StreamReader reader = new StreamReader(stream);
             string obtenerURL = reader.ReadToEnd();
+            reader.Close();
+            client.Dispose();
             MatchCollection miMatch = Regex.Matches(obtenerURL, patern);
             string cadenaMatch = miMatch[0].Value;
             MatchCollection miMatch2 = Regex.Matches(cadenaMatch, paternPx);
@@ -471,6 +475,7 @@ namespace WindowsFormsApplication2
                         nav = primeraURL;
                         webkit.Url = new Uri(nav);
                     }
+                    break;
                 }
             }
         }
@@ -756,6 +761,7 @@ namespace WindowsFormsApplication2
             {
                 Process.Start(e.Url.ToString());
                 e.Cancel = true;
+                mainIndex = false;
                 webusuario.Navigate("#");
             }
             mainIndex = true;

@@ -86,6 +86,7 @@ namespace WindowsFormsApplication2
             // "1" selects embedded mode with a resolution change; any other value starts the
             // client directly and waits for it.
             minimizer = regConfig.GetValue("Minimizer").ToString();
+            regConfig.Close();
             ejec = ejecutable;
             args = argumentos;
             InitializeComponent();
@@ -114,12 +115,14 @@ namespace WindowsFormsApplication2
                 Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
                 Microsoft.Win32.RegistryKey regConfig = regKey.OpenSubKey("Software\\Microsoft\\Windows\\Windows Error Reporting", true);
                 regConfig.SetValue("DontShowUI", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                regConfig.Close();
             }
             else
             {
                 Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
                 Microsoft.Win32.RegistryKey regConfig = regKey.OpenSubKey("Software\\Microsoft\\Windows\\Windows Error Reporting", true);
                 regConfig.SetValue("DontShowUI", 0, Microsoft.Win32.RegistryValueKind.DWord);
+                regConfig.Close();
             }
         }
         private void iniciarCliente()
@@ -137,7 +140,7 @@ namespace WindowsFormsApplication2
                 // zero until it exists.
                 Thread.Sleep(5000);
                 SetWindowLong(mu.MainWindowHandle, (int)WindowLongFlags.GWL_STYLE, (int)WindowStyles.WS_GROUP);
-                SetParent(mu.Handle, this.Handle);
+                SetParent(mu.MainWindowHandle, this.Handle);
                 // Flags 0x0004, 0x0040 and 0x0001 mean no Z-order change, show the window, and
                 // keep its size, so only x and y are applied.
                 SetWindowPos(mu.MainWindowHandle, 0, x, y, 0, 0, (uint)(0x0004 | 0x0040 | 0x0001));
@@ -195,6 +198,7 @@ namespace WindowsFormsApplication2
             Microsoft.Win32.RegistryKey regConfig = regKey.OpenSubKey("Software\\Webzen\\Mu\\Config", true);
             string modificador = regConfig.GetValue("minimize_key1").ToString();
             string tecla = regConfig.GetValue("minimize_key2").ToString();
+            regConfig.Close();
             int modificadorkey;
             Keys teclakey;
             switch (modificador)
@@ -262,6 +266,7 @@ namespace WindowsFormsApplication2
             Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
             Microsoft.Win32.RegistryKey regConfig = regKey.OpenSubKey("Software\\Webzen\\Mu\\Config", true);
             string resolucion = regConfig.GetValue("Resolution").ToString();
+            regConfig.Close();
             switch (resolucion)
             {
                 case "0":

@@ -19,8 +19,6 @@ static class Lanzador
     public static Form1 Abrir()
     {
         Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-        // Each Form1 keeps the stylesheet's response open, as the launcher does once a run.
-        System.Net.ServicePointManager.FindServicePoint(new Uri("http://127.0.0.1:8080/")).ConnectionLimit = 100;
         Form1 form = new Form1();
         Campo<System.Windows.Forms.Timer>(form, "checker").Stop();
         form.Show();

@@ -1,9 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using jcsmwl;
 using Microsoft.Win32;
@@ -44,6 +46,7 @@ public class LanzadorTests
             Assert.Equal(Sitio("update/data/dos.txt"), File.ReadAllText("data/dos.txt"));
             Assert.Equal("1.0.1.1", File.ReadAllLines("cover.dll")[0]);
             Assert.Contains("Nuevo evento", Web(form, "webusuario").DocumentText);
+            Assert.Equal(new Size(600, 300), Web(form, "webusuario").Size);
             Assert.False(Campo<bool>(form, "status"));
         }
         finally
@@ -67,6 +70,22 @@ public class LanzadorTests
     }
 
     [Fact]
+    public void Sin_archivo_de_licencia_termina_sin_error()
+    {
+        string carpeta = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        ProcessStartInfo inicio = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WindowsFormsApplication2.exe"))
+        {
+            WorkingDirectory = carpeta,
+            UseShellExecute = false
+        };
+        using (Process lanzador = Process.Start(inicio))
+        {
+            Assert.True(lanzador.WaitForExit(60000));
+            Assert.Equal(0, lanzador.ExitCode);
+        }
+    }
+
+    [Fact]
     public void Cerrar_cierra_el_lanzador()
     {
         Form1 form = AbrirHastaJugar();
@@ -87,6 +106,10 @@ public class LanzadorTests
                 Estado(Web(form, "webkit"), estado);
                 Assert.True(Esperar(() => Web(form, "webkit").Url.AbsoluteUri == cargada));
             }
+            // A state the timer does not handle leaves the page as it is, and its tick returns.
+            Estado(Web(form, "webkit"), "actualizame");
+            MethodInfo tick = typeof(Form1).GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(Task.Run(() => tick.Invoke(form, new object[] { null, EventArgs.Empty })).Wait(5000));
         }
         finally
         {
