@@ -56,7 +56,7 @@ namespace WindowsFormsApplication2
             // disparador_estados_principal
             // 
             this.disparador_estados_principal.Interval = 1000;
-            this.disparador_estados_principal.Tick += new System.EventHandler(this.timer1_Tick);
+            this.disparador_estados_principal.Tick += new System.EventHandler(this.disparador_estados_principal_Tick);
             // 
             // disparador_estados_config
             // 
@@ -99,9 +99,9 @@ namespace WindowsFormsApplication2
             this.panel1.Name = "panel1";
             this.panel1.Size = new System.Drawing.Size(749, 47);
             this.panel1.TabIndex = 6;
-            this.panel1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseDown);
-            this.panel1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseMove);
-            this.panel1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseUp);
+            this.panel1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseDown);
+            this.panel1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseMove);
+            this.panel1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panel1_MouseUp);
             // 
             // Form1
             // 

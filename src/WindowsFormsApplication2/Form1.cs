@@ -77,9 +77,9 @@ namespace WindowsFormsApplication2
                     checker.Start();
                     juego.configurar();
                     iniciarComprobacion();
-                    this.webkit.Navigating += new WebBrowserNavigatingEventHandler(this.webBrowser1_navegando);
-                    this.webkit.Navigated += new WebBrowserNavigatedEventHandler(this.webBrowser1_DocumentCompleted);
-                    this.webkitconfig.Navigated += new WebBrowserNavigatedEventHandler(this.Documento_cargado_webconfig);
+                    this.webkit.Navigating += new WebBrowserNavigatingEventHandler(this.webkit_Navigating);
+                    this.webkit.Navigated += new WebBrowserNavigatedEventHandler(this.webkit_Navigated);
+                    this.webkitconfig.Navigated += new WebBrowserNavigatedEventHandler(this.webkitconfig_Navigated);
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace WindowsFormsApplication2
         bool isMouseDown = false;
         Point mouseOffset;
 
-        private void Form1_MouseDown(object sender, MouseEventArgs e)
+        private void panel1_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
@@ -173,7 +173,7 @@ namespace WindowsFormsApplication2
             }
         }
 
-        private void Form1_MouseMove(object sender, MouseEventArgs e)
+        private void panel1_MouseMove(object sender, MouseEventArgs e)
         {
             if (isMouseDown)
             {
@@ -183,7 +183,7 @@ namespace WindowsFormsApplication2
             }
         }
 
-        private void Form1_MouseUp(object sender, MouseEventArgs e)
+        private void panel1_MouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
@@ -372,7 +372,7 @@ namespace WindowsFormsApplication2
             ventana_navegador.Height = short.Parse(altoPxEntero);
         }
 
-        private void webBrowser1_navegando(object sender, WebBrowserNavigatingEventArgs e)
+        private void webkit_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
             //obtenemos el dominio del navegador
             Regex casa = new Regex("www.[a-z0-9]+[.a-z]+");
@@ -386,7 +386,7 @@ namespace WindowsFormsApplication2
             }
         }
 
-        private void webBrowser1_DocumentCompleted(object sender, WebBrowserNavigatedEventArgs e)
+        private void webkit_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             try
             {
@@ -511,12 +511,12 @@ namespace WindowsFormsApplication2
             }
         }
 
-        private void Documento_cargado_webconfig(object sender, WebBrowserNavigatedEventArgs e)
+        private void webkitconfig_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             disparador_estados_config.Start();
         }
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void disparador_estados_principal_Tick(object sender, EventArgs e)
         {
             comprobar_estados(primeraURL, webkit.Url.AbsoluteUri);
         }

@@ -108,7 +108,7 @@ public class LanzadorTests
             }
             // A state the timer does not handle leaves the page as it is, and its tick returns.
             Estado(Web(form, "webkit"), "actualizame");
-            MethodInfo tick = typeof(Form1).GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo tick = typeof(Form1).GetMethod("disparador_estados_principal_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.True(Task.Run(() => tick.Invoke(form, new object[] { null, EventArgs.Empty })).Wait(5000));
         }
         finally
