@@ -18,7 +18,7 @@ namespace WindowsFormsApplication2
 {
     public partial class Form1 : Form
     {
-        private string allinone = "";
+        private string rutaLocal = "";
         private bool status;
         private bool fixCloseWindow = false;
         private string primeraURL = "";
@@ -38,7 +38,7 @@ namespace WindowsFormsApplication2
         private string weblauncher;
         private string webConfig;
         private string hojaEstilos;
-        private string[] chat = new string[0];
+        private string[] estadoMantenimiento = new string[0];
         private string dominio;
         private string testInternet = "www.google.com";
         private string archivo = @".\sgac\ac.exe";
@@ -199,9 +199,9 @@ namespace WindowsFormsApplication2
             var ruta = new List<string>();
             var rutacrc = new List<string>();
             var offline = new List<string>();
-            var chattts = new List<string>();
+            var argumentosCliente = new List<string>();
             var ejecutables = new List<string>();
-            var ejecutables2 = new List<string>();
+            var modosStandalone = new List<string>();
             
             
             try
@@ -212,36 +212,36 @@ namespace WindowsFormsApplication2
                     file = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, file);
                 }
                 string fileText = Encoding.Default.GetString(file);
-                string[] voceton = fileText.Split(new[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                string[] lineas = fileText.Split(new[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             
                 product.Add("Mu Online");
                 version.Add(version_build);
-                rutaUpdate.Add(voceton[1].ToString());
+                rutaUpdate.Add(lineas[1].ToString());
                 ruta.Add("./");
-                rutacrc.Add(voceton[1].ToString() + "checksums.xml");
+                rutacrc.Add(lineas[1].ToString() + "checksums.xml");
                 offline.Add("mantenimiento:off");
-                chattts.Add(voceton[7]);
-                ejecutables.Add(voceton[5]);
-                Uri noticesUri = new Uri(voceton[3].ToString());
+                argumentosCliente.Add(lineas[7]);
+                ejecutables.Add(lineas[5]);
+                Uri noticesUri = new Uri(lineas[3].ToString());
                 webusuario.Navigate(noticesUri.ToString());
                 this.rutaActualizacion = rutaUpdate[0];
-                this.allinone = ruta[0];
+                this.rutaLocal = ruta[0];
                 this.rutaCRCupdate = rutacrc[0];
                 this.versiones = version[0];
-                this.argumentos = chattts[0];
+                this.argumentos = argumentosCliente[0];
                 this.ejecutable = ejecutables[0];
-                this.chat = offline[0].Split(':');
+                this.estadoMantenimiento = offline[0].Split(':');
                 try
                 {
-                    ejecutables2.Add(voceton[9]);
+                    modosStandalone.Add(lineas[9]);
                 }
                 catch (Exception)
                 {
-                    ejecutables2.Add("no");
+                    modosStandalone.Add("no");
                 }
                 finally
                 {
-                    this.standaloneMode = ejecutables2[0];
+                    this.standaloneMode = modosStandalone[0];
                 }
             }
             catch
@@ -270,14 +270,14 @@ namespace WindowsFormsApplication2
             {
                 if (!File.Exists("cover.dll"))
                 {
-                    StreamWriter lector = new StreamWriter(@".\cover.dll");
-                    lector.WriteLine(version);
-                    lector.Close();
+                    StreamWriter escritor = new StreamWriter(@".\cover.dll");
+                    escritor.WriteLine(version);
+                    escritor.Close();
                     return version;
                 }
-                StreamReader modulo = new StreamReader(@".\cover.dll");
-                string versionLocal = modulo.ReadLine();
-                modulo.Close();
+                StreamReader lector = new StreamReader(@".\cover.dll");
+                string versionLocal = lector.ReadLine();
+                lector.Close();
                 return versionLocal;
             }
             catch
@@ -357,15 +357,15 @@ namespace WindowsFormsApplication2
             string paternPx = @"[0-9]+";
             Stream stream = client.OpenRead(hojaEstilos);
             StreamReader reader = new StreamReader(stream);
-            string obtenerURL = reader.ReadToEnd();
+            string contenidoEstilo = reader.ReadToEnd();
             reader.Close();
             client.Dispose();
-            MatchCollection miMatch = Regex.Matches(obtenerURL, patern);
+            MatchCollection miMatch = Regex.Matches(contenidoEstilo, patern);
             string cadenaMatch = miMatch[0].Value;
-            MatchCollection miMatch2 = Regex.Matches(cadenaMatch, paternPx);
-            string anchoPx = miMatch2[0].Value;
+            MatchCollection medidasPx = Regex.Matches(cadenaMatch, paternPx);
+            string anchoPx = medidasPx[0].Value;
             string anchoPxEntero = anchoPx;
-            string altoPx = miMatch2[1].Value;
+            string altoPx = medidasPx[1].Value;
             string altoPxEntero = altoPx;
             
             ventana_navegador.Width = short.Parse(anchoPxEntero);
@@ -375,8 +375,8 @@ namespace WindowsFormsApplication2
         private void webkit_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
             //obtenemos el dominio del navegador
-            Regex casa = new Regex("www.[a-z0-9]+[.a-z]+");
-            MatchCollection partes = casa.Matches(webkit.DocumentText);
+            Regex patronDominio = new Regex("www.[a-z0-9]+[.a-z]+");
+            MatchCollection partes = patronDominio.Matches(webkit.DocumentText);
             foreach (Match part in partes){
                 if(e.Url.ToString()=="http://"+part.Value+"/"){
                     webkit.Stop();
@@ -438,7 +438,7 @@ namespace WindowsFormsApplication2
                     }
                     if (obtenerEstado(webkit) == "iniciar")
                     {
-                        if ((updateTermino == true && webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&p=100&mantenimiento=" + chat[1] + "&idioma=" + idioma + "#iniciar") || webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + chat[1] + "&idioma=" + idioma + "#iniciar" || (updateTermino == true && webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + chat[1] + "&p=100&idioma=" + idioma + "#iniciar") || webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + chat[1] + "&idioma=" + idioma + "#iniciar")
+                        if ((updateTermino == true && webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&p=100&mantenimiento=" + estadoMantenimiento[1] + "&idioma=" + idioma + "#iniciar") || webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + estadoMantenimiento[1] + "&idioma=" + idioma + "#iniciar" || (updateTermino == true && webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + estadoMantenimiento[1] + "&p=100&idioma=" + idioma + "#iniciar") || webkit.Url.AbsoluteUri == weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + estadoMantenimiento[1] + "&idioma=" + idioma + "#iniciar")
                         {
                             disparador_estados_config.Stop();
                             disparador_estados_principal.Stop();
@@ -447,8 +447,8 @@ namespace WindowsFormsApplication2
                             {
                             KillProgress_Server(myServer);
                             this.WindowState = FormWindowState.Minimized;
-                            mejoras mejorarsiYaNo = new mejoras(argumentos, ejecutable);
-                            mejorarsiYaNo.ShowDialog();
+                            mejoras ventanaJuego = new mejoras(argumentos, ejecutable);
+                            ventanaJuego.ShowDialog();
                             this.Close();
                             }                            catch (Exception)
                             {
@@ -465,12 +465,12 @@ namespace WindowsFormsApplication2
                     if (obtenerEstado(webkit) == "config" && (updateTermino == true || noActualizo == true))
                     {
                         juego.configurar();
-                        string print = juego.obtenerConfiguracion();
-                        int height = this.webkit.Size.Height / 2;
-                        int height2 = this.webkitconfig.Size.Height / 2;
-                        int sigma = height - height2;
-                        this.webkitconfig.Location = new Point(156, sigma);
-                        webkitconfig.Navigate(webConfig + "?" + print + "&idioma=" + idioma + "#ready");
+                        string configuracion = juego.obtenerConfiguracion();
+                        int mitadAlto = this.webkit.Size.Height / 2;
+                        int mitadAltoConfig = this.webkitconfig.Size.Height / 2;
+                        int posicionY = mitadAlto - mitadAltoConfig;
+                        this.webkitconfig.Location = new Point(156, posicionY);
+                        webkitconfig.Navigate(webConfig + "?" + configuracion + "&idioma=" + idioma + "#ready");
                         this.webkitconfig.Visible = true;
                         nav = primeraURL;
                         webkit.Url = new Uri(nav);
@@ -536,16 +536,16 @@ namespace WindowsFormsApplication2
                 xmldoc.XmlResolver = null;
                 xmldoc.Load(rutaCRCupdate);
                 //Cargamos el root
-                XmlNodeList node = xmldoc.GetElementsByTagName("Root");
+                XmlNodeList raiz = xmldoc.GetElementsByTagName("Root");
                 DirectoryInfo dirInfo = new DirectoryInfo("data");
 
                 //Cargamos los archivos
-                XmlNodeList archivoPreservado = ((XmlElement)node[0]).GetElementsByTagName("Archivo");
+                XmlNodeList archivoPreservado = ((XmlElement)raiz[0]).GetElementsByTagName("Archivo");
 
-                foreach (XmlNode aver in archivoPreservado)
+                foreach (XmlNode nodoArchivo in archivoPreservado)
                 {
-                    StringBuilder nombreArchivo = new StringBuilder(aver.FirstChild.InnerText);
-                    StringBuilder checksumnXml = new StringBuilder(aver.LastChild.InnerText);
+                    StringBuilder nombreArchivo = new StringBuilder(nodoArchivo.FirstChild.InnerText);
+                    StringBuilder checksumnXml = new StringBuilder(nodoArchivo.LastChild.InnerText);
                     StringBuilder checksum = GetMD5HashFromFile(nombreArchivo);
                     if (checksum.Equals(checksumnXml))
                     {
@@ -561,12 +561,12 @@ namespace WindowsFormsApplication2
             }
             catch (Exception x)
             {
-                StreamWriter configFile = System.IO.File.AppendText("mwlog.txt");
-                configFile.WriteLine(DateTime.Now.ToString());
-                configFile.WriteLine(x.Message);
-                configFile.WriteLine("El servidor de actualizaciones esta fuera de servicio. ERROR 407");
-                configFile.WriteLine("************************************************");
-                configFile.Close();
+                StreamWriter archivoLog = System.IO.File.AppendText("mwlog.txt");
+                archivoLog.WriteLine(DateTime.Now.ToString());
+                archivoLog.WriteLine(x.Message);
+                archivoLog.WriteLine("El servidor de actualizaciones esta fuera de servicio. ERROR 407");
+                archivoLog.WriteLine("************************************************");
+                archivoLog.Close();
                 List<string> resultado = new List<string>();
                 return resultado;
             }
@@ -597,16 +597,16 @@ namespace WindowsFormsApplication2
         private async void updateParcial(List<string> archivosCorruptos)
         {
             int cuenta = archivosCorruptos.Count;
-            float porcentaje1 = 0;
+            float porcentajeActual = 0;
             if (cuenta > 0)
             {
-                float pintar = 100f / cuenta;
+                float incremento = 100f / cuenta;
                 foreach (string corrupto in archivosCorruptos)
                 {
-                    porcentaje1 = porcentaje1 + pintar;
+                    porcentajeActual = porcentajeActual + incremento;
                     WebClient downloader = new WebClient();
                     Uri direccion = new Uri(rutaActualizacion + corrupto);
-                    porcentaje(porcentaje1);
+                    porcentaje(porcentajeActual);
                     try
                     {
                         await System.Threading.Tasks.Task.Factory.StartNew(() => downloader.DownloadFile(direccion, corrupto)).ConfigureAwait(true);
@@ -617,14 +617,14 @@ namespace WindowsFormsApplication2
                     }
                 }
                 porcentaje(100);
-                string play = this.weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + this.chat[1] + "&idioma=" + idioma + "#jugar";
+                string play = this.weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + this.estadoMantenimiento[1] + "&idioma=" + idioma + "#jugar";
                 webkit.Navigate(play);
                 noActualizo = true;
             }
             else
             {
                 porcentaje(100);
-                string play = this.weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + this.chat[1] + "&idioma=" + idioma + "#jugar";
+                string play = this.weblauncher + "?e=3&indexUser=" + indexUser + "&mantenimiento=" + this.estadoMantenimiento[1] + "&idioma=" + idioma + "#jugar";
                 webkit.Navigate(play);
                 noActualizo = true;
             }
