@@ -37,8 +37,8 @@ namespace WindowsFormsApplication2
         private bool activado = false;
         private int x;
         private int y;
-        private int original_Height = 0;
         private int original_Width = 0;
+        private int original_Height = 0;
         private int elegido_Height = 0;
         private int elegido_Width = 0;
         private string archivoMain;
@@ -100,9 +100,9 @@ namespace WindowsFormsApplication2
 
         }
         private void save_screenConfig() {
-            var test = Screen.PrimaryScreen;
-            original_Height= test.Bounds.Width;
-            original_Width = test.Bounds.Height;
+            var pantalla = Screen.PrimaryScreen;
+            original_Width= pantalla.Bounds.Width;
+            original_Height = pantalla.Bounds.Height;
 
         }
         /// <summary>
@@ -169,7 +169,7 @@ namespace WindowsFormsApplication2
         /// </summary>
         private void myProcess_Exited(object sender, System.EventArgs e)
         {
-            Resolution.CResolution changeResolution = new Resolution.CResolution(original_Height, original_Width);
+            Resolution.CResolution changeResolution = new Resolution.CResolution(original_Width, original_Height);
             mu.Close();
             fix_closeCrash(false);
             cerrar(this);
@@ -353,7 +353,7 @@ namespace WindowsFormsApplication2
                 }
                 else
                 {
-                    Resolution.CResolution changeResolution = new Resolution.CResolution(original_Height, original_Width);
+                    Resolution.CResolution changeResolution = new Resolution.CResolution(original_Width, original_Height);
                     minimizar();
                     this.activado = true;
                 }
