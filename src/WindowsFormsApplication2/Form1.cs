@@ -139,15 +139,13 @@ namespace WindowsFormsApplication2
             myServer = new SimpleHTTPServer(myFolder, 7779);
         }
 
-        public void KillProgress_Server(object servidor)
+        public void KillProgress_Server(SimpleHTTPServer servidor)
         {
-            SimpleHTTPServer myServer = servidor as SimpleHTTPServer;
-            if (myServer == null)
+            if (servidor == null)
             {
                 return;
             }
-            myServer.Stop();
-            string myFolder = Application.UserAppDataPath + "\\progress\\";
+            servidor.Stop();
             File.Delete(myFolder + "index.html");
             Directory.Delete(myFolder);
         }
@@ -207,22 +205,19 @@ namespace WindowsFormsApplication2
             try
             {
                 byte[] file = File.ReadAllBytes(serverXML);
-                for (int i = 1; i < 2; i++)
-                {
-                    file = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, file);
-                }
+                file = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, file);
                 string fileText = Encoding.Default.GetString(file);
                 string[] lineas = fileText.Split(new[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             
                 product.Add("Mu Online");
                 version.Add(version_build);
-                rutaUpdate.Add(lineas[1].ToString());
+                rutaUpdate.Add(lineas[1]);
                 ruta.Add("./");
-                rutacrc.Add(lineas[1].ToString() + "checksums.xml");
+                rutacrc.Add(lineas[1] + "checksums.xml");
                 offline.Add("mantenimiento:off");
                 argumentosCliente.Add(lineas[7]);
                 ejecutables.Add(lineas[5]);
-                Uri noticesUri = new Uri(lineas[3].ToString());
+                Uri noticesUri = new Uri(lineas[3]);
                 webusuario.Navigate(noticesUri.ToString());
                 this.rutaActualizacion = rutaUpdate[0];
                 this.rutaLocal = ruta[0];
@@ -254,8 +249,7 @@ namespace WindowsFormsApplication2
         {
             try
             {
-                string versionRemota = this.versiones;
-                return versionRemota;
+                return this.versiones;
             }
             catch
             {
@@ -364,12 +358,10 @@ namespace WindowsFormsApplication2
             string cadenaMatch = miMatch[0].Value;
             MatchCollection medidasPx = Regex.Matches(cadenaMatch, paternPx);
             string anchoPx = medidasPx[0].Value;
-            string anchoPxEntero = anchoPx;
             string altoPx = medidasPx[1].Value;
-            string altoPxEntero = altoPx;
             
-            ventana_navegador.Width = short.Parse(anchoPxEntero);
-            ventana_navegador.Height = short.Parse(altoPxEntero);
+            ventana_navegador.Width = short.Parse(anchoPx);
+            ventana_navegador.Height = short.Parse(altoPx);
         }
 
         private void webkit_Navigating(object sender, WebBrowserNavigatingEventArgs e)
@@ -484,7 +476,7 @@ namespace WindowsFormsApplication2
         {
             try
             {
-                System.Net.IPHostEntry resolucion = System.Net.Dns.GetHostEntry(servidor);
+                Dns.GetHostEntry(servidor);
                 return true;
             }
             catch
@@ -537,7 +529,6 @@ namespace WindowsFormsApplication2
                 xmldoc.Load(rutaCRCupdate);
                 //Cargamos el root
                 XmlNodeList raiz = xmldoc.GetElementsByTagName("Root");
-                DirectoryInfo dirInfo = new DirectoryInfo("data");
 
                 //Cargamos los archivos
                 XmlNodeList archivoPreservado = ((XmlElement)raiz[0]).GetElementsByTagName("Archivo");
@@ -547,11 +538,7 @@ namespace WindowsFormsApplication2
                     StringBuilder nombreArchivo = new StringBuilder(nodoArchivo.FirstChild.InnerText);
                     StringBuilder checksumnXml = new StringBuilder(nodoArchivo.LastChild.InnerText);
                     StringBuilder checksum = GetMD5HashFromFile(nombreArchivo);
-                    if (checksum.Equals(checksumnXml))
-                    {
-
-                    }
-                    else
+                    if (!checksum.Equals(checksumnXml))
                     {
                         resultado.Add(nombreArchivo.ToString());
                     }
@@ -579,7 +566,7 @@ namespace WindowsFormsApplication2
                 string createpath = System.IO.Path.GetDirectoryName(fileName.ToString());
                 if (System.IO.Directory.Exists(createpath) == false && createpath != "")
                 {
-                    System.IO.DirectoryInfo newDir = System.IO.Directory.CreateDirectory(createpath);
+                    System.IO.Directory.CreateDirectory(createpath);
                 }
                 FileStream fs = System.IO.File.Create(fileName.ToString());
                 fs.Close();
@@ -588,8 +575,7 @@ namespace WindowsFormsApplication2
             {
                 using (System.IO.FileStream stream = System.IO.File.OpenRead(fileName.ToString()))
                 {
-                    StringBuilder digestString = new StringBuilder(BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty));
-                    return digestString;
+                    return new StringBuilder(BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty));
                 }
             }
         }

@@ -143,7 +143,7 @@ namespace WindowsFormsApplication2
                 SetParent(mu.MainWindowHandle, this.Handle);
                 // Flags 0x0004, 0x0040 and 0x0001 mean no Z-order change, show the window, and
                 // keep its size, so only x and y are applied.
-                SetWindowPos(mu.MainWindowHandle, 0, x, y, 0, 0, (uint)(0x0004 | 0x0040 | 0x0001));
+                SetWindowPos(mu.MainWindowHandle, 0, x, y, 0, 0, 0x0004 | 0x0040 | 0x0001);
                 // Exited fires only when EnableRaisingEvents is true.
                 mu.EnableRaisingEvents = true;
                 mu.Exited += new EventHandler(myProcess_Exited);
@@ -169,7 +169,7 @@ namespace WindowsFormsApplication2
         /// </summary>
         private void myProcess_Exited(object sender, System.EventArgs e)
         {
-            Resolution.CResolution changeResolution = new Resolution.CResolution(original_Width, original_Height);
+            new Resolution.CResolution(original_Width, original_Height);
             mu.Close();
             fix_closeCrash(false);
             cerrar(this);
@@ -294,7 +294,7 @@ namespace WindowsFormsApplication2
             string configuracion_string = configuracion();
             if (configuracion_string == "640x480")
             {
-                Resolution.CResolution changeResolution = new Resolution.CResolution(640, 480);
+                new Resolution.CResolution(640, 480);
                 ancho = Convert.ToInt32(configuracion().Substring(0, 3));
                 alto = Convert.ToInt32(configuracion().Substring(4, 3));
                 x = (Screen.PrimaryScreen.WorkingArea.Width - ancho) / 2;
@@ -305,7 +305,7 @@ namespace WindowsFormsApplication2
             }
             if (configuracion_string == "800x600")
             {
-                Resolution.CResolution changeResolution = new Resolution.CResolution(800, 600);
+                new Resolution.CResolution(800, 600);
                 ancho = Convert.ToInt32(configuracion().Substring(0, 3));
                 alto = Convert.ToInt32(configuracion().Substring(4, 3));
                 x = (Screen.PrimaryScreen.WorkingArea.Width - ancho) / 2;
@@ -315,7 +315,7 @@ namespace WindowsFormsApplication2
             }
             if (configuracion_string == "1024x768")
             {
-                Resolution.CResolution changeResolution = new Resolution.CResolution(1024, 768);
+                new Resolution.CResolution(1024, 768);
                 ancho = Convert.ToInt32(configuracion().Substring(0, 4));
                 alto = Convert.ToInt32(configuracion().Substring(5, 3));
                 x = (Screen.PrimaryScreen.WorkingArea.Width - ancho) / 2;
@@ -325,7 +325,7 @@ namespace WindowsFormsApplication2
             }
             if (configuracion_string == "1280x1024")
             {
-                Resolution.CResolution changeResolution = new Resolution.CResolution(1280, 1024);
+                new Resolution.CResolution(1280, 1024);
                 ancho = Convert.ToInt32(configuracion().Substring(0, 4));
                 alto = Convert.ToInt32(configuracion().Substring(5, 4));
                 x = (Screen.PrimaryScreen.WorkingArea.Width - ancho) / 2;
@@ -347,13 +347,13 @@ namespace WindowsFormsApplication2
                 if (this.activado == true)
                 {
 
-                    Resolution.CResolution changeResolution = new Resolution.CResolution(elegido_Width, elegido_Height);
+                    new Resolution.CResolution(elegido_Width, elegido_Height);
                     maximizar();
                     this.activado = false;
                 }
                 else
                 {
-                    Resolution.CResolution changeResolution = new Resolution.CResolution(original_Width, original_Height);
+                    new Resolution.CResolution(original_Width, original_Height);
                     minimizar();
                     this.activado = true;
                 }
