@@ -102,27 +102,24 @@ namespace WindowsFormsApplication2
         {
             if (num < 8)
             {
-                string paso1 = "index.php";
                 string etiqueta = "<html><head><meta http-equiv='CACHE-CONTROL' content='no-cache'>"+
-                    "<link rel='stylesheet' href='" + web.Replace(paso1, "") + "estilo.css'><style>"+
+                    "<link rel='stylesheet' href='" + web.Replace("index.php", "") + "estilo.css'><style>"+
                     ".carga{width:8% !important;}</style><META HTTP-EQUIV='refresh' CONTENT='2'></head>"+
                     "<body><span style='margin:0px !important;' class='carga'>" + num.ToString("0.##") + "%</span></body></html>";
                 return etiqueta;
             }
             else if(num == 100)
             {
-                string paso1 = "index.php";
                 string etiqueta = "<html><head><meta http-equiv='CACHE-CONTROL' content='no-cache'>" +
-                    "<link rel='stylesheet' href='" + web.Replace(paso1, "") + "estilo.css'><style>" +
+                    "<link rel='stylesheet' href='" + web.Replace("index.php", "") + "estilo.css'><style>" +
                     ".carga{width:100% !important;}</style><META HTTP-EQUIV='refresh' CONTENT='2'></head>" +
                     "<body><span style='margin:0px !important;' class='carga'>" + num.ToString("0.##") + "%</span></body></html>";
                 return etiqueta;
             }
             else
             {
-                string paso1 = "index.php";
                 string etiqueta = "<html><head><meta http-equiv='CACHE-CONTROL' content='no-cache'><link rel='stylesheet' href='" +
-                    web.Replace(paso1, "") + "estilo.css'><style>.carga{width:" +
+                    web.Replace("index.php", "") + "estilo.css'><style>.carga{width:" +
                     Math.Round(num) + "% !important;}</style><META HTTP-EQUIV='refresh' CONTENT='2'></head>" +
                     "<body><span style='margin:0px !important;' class='carga'>" + num.ToString("0.##") + "%</span></body></html>";
                 return etiqueta;
@@ -392,9 +389,8 @@ namespace WindowsFormsApplication2
             }
         }
 
-        private void comprobar_estados(string url, string nav)
+        private void comprobar_estados(string anterior, string nav)
         {
-            string anterior = url;
             if (obtenerEstado(webkit) == "config" && (updateTermino != true || noActualizo != true))
             {
                 webkit.Navigate(weblauncher + "?e=2&p=1&idioma=" + idioma + "#actualizame");
