@@ -83,6 +83,7 @@ public class LanzadorTests
             Assert.True(lanzador.WaitForExit(60000));
             Assert.Equal(0, lanzador.ExitCode);
         }
+        Directory.Delete(carpeta, true);
     }
 
     [Fact]
